@@ -58,8 +58,8 @@ namespace KillALLARIA {
 		static void Main() {
 			try {
 				// Find ALLARIA's Hidden Window
-				const string nid_classname = "Dordevan's Background Switcher Hidden Window";
-				IntPtr ptr = FindWindow(null, nid_classname);
+				const string window_name = "Dordevan's Background Switcher Hidden Window";
+				IntPtr hwnd = FindWindow(null, window_name);
 
 				// Close all other occurances of ALLARIA
 				int current_id = Process.GetCurrentProcess().Id;
@@ -71,9 +71,9 @@ namespace KillALLARIA {
 				}
 
 				// Delete the tray icon
-				if (ptr != IntPtr.Zero) {
+				if (hwnd != IntPtr.Zero) {
 					NOTIFYICONDATA data = new NOTIFYICONDATA();
-					data.hWnd = ptr;
+					data.hWnd = hwnd;
 					data.uID = 1;
 					Shell_NotifyIcon(NotifyCommand.Delete, data);
 				}
